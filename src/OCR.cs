@@ -296,8 +296,7 @@ namespace ZenviNo
                 }
                 if (bOCRCheck)
                 {
-                    // With no regions the character check is skipped entirely and need stays
-                    // empty, so the result is not set to false by this branch.
+                    // With no regions nothing is classified and the empty text is compared below.
                     if (listregion.Count > 0)
                     {
 
@@ -357,6 +356,8 @@ namespace ZenviNo
                         }
 
                     }
+                    else if (need != checkOcr)
+                        result = false;
                 }
                 // The summary line is OK or NG, then the count only when the count check is on,
                 // then the read text; for example "NG,3,AB7".

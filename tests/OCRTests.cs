@@ -162,6 +162,9 @@ public class OCRTests
         ocr.checkOcr = "AB1";
         Assert.False(ocr.ExeModule());
         Assert.Equal(("NG,AB7", "120;0;red;20;字符：AB7"), (Summary(), Output("字符内容")));
+        source.AddOutPutParam("字符区域", "List", new List<HRegion>());
+        Assert.False(ocr.ExeModule());
+        Assert.Equal("NG,", Summary());
     }
 
     [Fact]
