@@ -345,7 +345,7 @@ namespace ZenviNo
                             AddOutPutParam("字符内容", DataType.String.ToString(), mm);
                         }
                         UI_OCR.Instance.lbResult.Text +=   " 字符:" + need;
-                        AddOutPutParam("字符", DataType.HImage.ToString(), need);
+                        AddOutPutParam("字符", DataType.String.ToString(), need);
                         if (UI_OCR.Instance.Visible == true)
                         {
                             //主线程更新
