@@ -160,7 +160,7 @@ namespace ZenviNo
         HRegion SehRegion;
         /// <summary>
         /// Pulls the linked image and the linked region list from the job's outputs; any failure is
-        /// reported on the output panel instead of being thrown.
+        /// reported on the output panel instead of being thrown, and drops both so no run uses old ones.
         /// </summary>
         internal void Getimage()
         {
@@ -199,6 +199,8 @@ namespace ZenviNo
             catch
             {
                 UI_Out.M_instance.Output("获取对象失败", Color.Red);
+                inputImage = null;
+                listregion = null;
             }
         }
         /// <summary>
