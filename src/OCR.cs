@@ -393,7 +393,7 @@ namespace ZenviNo
         /// before the tool is used.
         /// </summary>
         [OnDeserialized]
-        private void OnSerializing(StreamingContext context)
+        private void OnDeserialized(StreamingContext context)
         {
             if (result == null)
             {
