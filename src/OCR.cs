@@ -155,8 +155,6 @@ namespace ZenviNo
         [NonSerialized]
         internal List<HRegion> listregion = new List<HRegion>();
         [NonSerialized]
-        private object sender1 = new object();
-        [NonSerialized]
         HRegion SehRegion;
         /// <summary>
         /// Pulls the linked image and the linked region list from the job's outputs; any failure is
@@ -173,15 +171,13 @@ namespace ZenviNo
                 if (Linkstring1 != null)
                 {
                     DataType dataType = UI_OCR.Instance.linkControls1.DataType;
-                    sender1 = unitCell.GeOutPutParamByName(Linkstring1, dataType);
-                    inputImage = (HImage)sender1;
+                    inputImage = (HImage)unitCell.GeOutPutParamByName(Linkstring1, dataType);
                 }
 
                 if (Linkstring0 != null)
                 {
                     DataType dataType = UI_OCR.Instance.linkControls2.DataType;
-                    sender1 = unitCell.GeOutPutParamByName(Linkstring0, dataType);
-                    listregion = (List<HRegion>)sender1;
+                    listregion = (List<HRegion>)unitCell.GeOutPutParamByName(Linkstring0, dataType);
                 }
                 if (inputImage != null)
                 {
