@@ -208,11 +208,11 @@ namespace ZenviNo
             {
             #region 模板位置
             templatePose.Clear();
-            XYU M3 = new XYU();
-            M3.Point.X = point1.Point.X;
-            M3.Point.Y = point1.Point.Y;
-            M3.U = point1.U;
-            templatePose.Add(M3);
+            XYU pose = new XYU();
+            pose.Point.X = point1.Point.X;
+            pose.Point.Y = point1.Point.Y;
+            pose.U = point1.U;
+            templatePose.Add(pose);
             #endregion
         }
         }
@@ -271,7 +271,7 @@ namespace ZenviNo
                     unitCell.ResultsDic[ModuleParam.ModuleName].Clear();
                 }
                 commonResult = new CommonResult();
-                string need = string.Empty;
+                string readText = string.Empty;
 
                 if (bNumCheck)//true则判断字符数量
                 {
@@ -282,13 +282,13 @@ namespace ZenviNo
                         result = false;
                         // The display string is x;y;colour;size;text, so the count label is drawn
                         // at column 100, row 0 in size 20.
-                        string mm = 100 + ";" + 0 + ";red;" + 20 + ";" + string.Empty + "字符数量：" + listregion.Count;
-                        AddOutPutParam("字符数量", DataType.String.ToString(), mm);
+                        string label = 100 + ";" + 0 + ";red;" + 20 + ";" + string.Empty + "字符数量：" + listregion.Count;
+                        AddOutPutParam("字符数量", DataType.String.ToString(), label);
                     }
                     else
                     {
-                        string mm = 100 + ";" + 0 + ";green;" + 20 + ";" + string.Empty + "字符数量：" + listregion.Count;
-                        AddOutPutParam("字符数量", DataType.String.ToString(), mm);
+                        string label = 100 + ";" + 0 + ";green;" + 20 + ";" + string.Empty + "字符数量：" + listregion.Count;
+                        AddOutPutParam("字符数量", DataType.String.ToString(), label);
                     }
                     UI_OCR.Instance.lbResult.Text = "字符数量为" + listregion.Count;
                 }
@@ -298,7 +298,7 @@ namespace ZenviNo
                     if (listregion.Count > 0)
                     {
 
-                        HTuple hTuple = new HTuple();
+                        HTuple confidences = new HTuple();
                         HRegion hRegion = new HRegion();
                         for (int i = 0; i < listregion.Count; i++)//连接数组中所有区域
                         {
@@ -316,34 +316,34 @@ namespace ZenviNo
                         // before classification, so the concatenated text follows line order
                         // rather than the order the regions arrived in.
                         hRegion = hRegion.SortRegion("character", "true", "row");//按照行数遍历区域
-                        // Returns one class per region in the sorted order; the confidences go to
-                        // hTuple and are not used for the verdict.
-                        HTuple hTuple1 = ocrHandle.DoOcrMultiClassMlp(hRegion, inputImage, out hTuple);
-                        for (int i = 0; i < hTuple1.TupleLength(); i++)
+                        // Returns one class per region in the sorted order; the confidences are not
+                        // used for the verdict.
+                        HTuple classes = ocrHandle.DoOcrMultiClassMlp(hRegion, inputImage, out confidences);
+                        for (int i = 0; i < classes.TupleLength(); i++)
                         {
                             // Appending through HTuple concatenates the class strings one by one;
                             // with three regions classified as "A", "B", "7" the text becomes
                             // "AB7".
-                            need = (string)((HTuple)need + hTuple1.TupleSelect(i));
+                            readText = (HTuple)readText + classes.TupleSelect(i);
                         }
 
                         // The comparison is exact and case sensitive, so any extra, missing or
                         // rejected character makes the step NG.
-                        if (need != checkOcr)
+                        if (readText != checkOcr)
                         {
                             result = false;
                             // Same layout as the count label but at column 120, so the two labels
                             // do not overlap.
-                            string mm = 120 + ";" + 0 + ";red;" + 20 + ";" + string.Empty + "字符：" + need;
-                            AddOutPutParam("字符内容", DataType.String.ToString(), mm);
+                            string label = 120 + ";" + 0 + ";red;" + 20 + ";" + string.Empty + "字符：" + readText;
+                            AddOutPutParam("字符内容", DataType.String.ToString(), label);
                         }
                         else
                         {
-                            string mm = 120 + ";" + 0 + ";green;" + 20 + ";" + string.Empty + "字符：" + need;
-                            AddOutPutParam("字符内容", DataType.String.ToString(), mm);
+                            string label = 120 + ";" + 0 + ";green;" + 20 + ";" + string.Empty + "字符：" + readText;
+                            AddOutPutParam("字符内容", DataType.String.ToString(), label);
                         }
-                        UI_OCR.Instance.lbResult.Text +=   " 字符:" + need;
-                        AddOutPutParam("字符", DataType.String.ToString(), need);
+                        UI_OCR.Instance.lbResult.Text +=   " 字符:" + readText;
+                        AddOutPutParam("字符", DataType.String.ToString(), readText);
                         if (UI_OCR.Instance.Visible == true)
                         {
                             //主线程更新
@@ -354,7 +354,7 @@ namespace ZenviNo
                         }
 
                     }
-                    else if (need != checkOcr)
+                    else if (readText != checkOcr)
                         result = false;
                 }
                 // The summary line is OK or NG, then the count only when the count check is on,
@@ -367,7 +367,7 @@ namespace ZenviNo
                 {
                     commonResult.str += listregion.Count.ToString() + ",";
                 }
-                commonResult.str += need;
+                commonResult.str += readText;
 
                 ResultsList.Add(commonResult);
                 // Reassigning the key keeps the dictionary pointing at this module's current list
